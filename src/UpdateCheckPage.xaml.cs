@@ -12,6 +12,14 @@ namespace SolneNo
     /// </summary>
     public partial class UpdateCheckPage : System.Windows.Controls.Page
     {
+        public enum UpdateStepEnum
+        {
+            Ready,
+            Abort
+        }
+
+        public static UpdateStepEnum CurrentUpdateStep = UpdateStepEnum.Ready;
+
         /// <summary>
         /// Created on each page load and kept so the version check reuses the protocol that
         /// Protocol_Init set up.

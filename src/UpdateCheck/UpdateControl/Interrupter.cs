@@ -73,7 +73,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
 
         public static bool IsRunConditoinOK()
         {
-            if (UpdatePage.CurrentUpdateStep == UpdatePage.UpdateStepEnum.Abort)
+            if (UpdateCheckPage.CurrentUpdateStep == UpdateCheckPage.UpdateStepEnum.Abort)
             {
                 return false;
             }

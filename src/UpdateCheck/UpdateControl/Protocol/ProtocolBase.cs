@@ -1,6 +1,7 @@
 using System;
 using System.Net.NetworkInformation;
 using Microsoft.Win32;
+using SolneNo.UpdateCheck.UpdateControl.Util;
 
 namespace SolneNo.UpdateCheck.UpdateControl.Protocol
 {

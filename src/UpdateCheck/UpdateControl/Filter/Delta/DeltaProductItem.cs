@@ -265,10 +265,6 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             m_beginDeltaIndex = 0;
 
             string end = XmlManager.getAttribute("Main/Product/" + m_productName, "End", path);
-
-            // Throws if End has no number after the prefix; the value is worked out again below,
-            // where End equal to the project gives 0.
-            m_endDeltaIndex = int.Parse(end.Substring(prefixDelta.Length)) + 1;
             beginDelta = XmlManager.getAttribute("Main/Product/" + m_productName, "Begin", path);
 
             // A Begin that names the project itself means the chain starts from the main package.

@@ -1,8 +1,3 @@
-using SolneNo.NetStudio.Packet;
-using SolneNo.NetStudio.Packet.Packet;
-using SolneNo.NetStudio.Packet.Protocol;
-using SolneNo.NetStudio.Network.Protocol.psrc;
-
 namespace SolneNo.UpdateCheck.UpdateControl.Protocol.Http
 {
     /// <summary>
