@@ -97,7 +97,7 @@ namespace SolneNo
             HomePageUri = new Uri("HomePage.xaml", UriKind.Relative);
             ActivityPageUri = new Uri("ActivityPage.xaml", UriKind.Relative);
             DownloadCenterPageUri = new Uri("DownloadCenterPage.xaml", UriKind.Relative);
-            UpdatePageUri = new Uri("UpdatePage.xaml", UriKind.Relative);
+            UpdatePageUri = new Uri("UpdateCheckPage.xaml", UriKind.Relative);
 
             Menu_UpdateText = UpdateMenu_Text;
             Menu_UpdateImage = UpdateImage;
