@@ -1153,7 +1153,7 @@ namespace SolneNo
                 StrNetffice24Title = StrNetffice24Title.Replace("\n", " ");
             }
 
-            if (ShortCutName == StrNetffice24Title && !Constants.IsNetfficeInstalled)
+            if (ShortcutName == StrNetffice24Title && !Constants.IsNetfficeInstalled)
             {
 
                 shortcut.Arguments = Constants.MalangMalangDramezaSpaceUrl;
@@ -1184,7 +1184,7 @@ namespace SolneNo
                 StrTalretecTTTitle = StrTalretecTTTitle.Replace("\n", " ");
             }
 
-            if (ShortCutName == StrTalretecTTTitle)
+            if (ShortcutName == StrTalretecTTTitle)
             {
                 shortcut.Arguments = Constants.MalangMalngTalretecTTUrl;
 
@@ -1214,7 +1214,7 @@ namespace SolneNo
                 StrMalangMalangPlatfomTitle = StrMalangMalangPlatfomTitle.Replace("\n", " ");
             }
 
-            if (ShortCutName == StrMalangMalangPlatfomTitle)
+            if (ShortcutName == StrMalangMalangPlatfomTitle)
             {
                 shortcut.Arguments = Constants.MalangMalngPlatfomUrl;
 
@@ -1249,17 +1249,18 @@ namespace SolneNo
             object refIndex = "Desktop";
 
             //바로 가기 이름 줄바꿈 제거
-            if (ShortCutName.Contains(Environment.NewLine))
+            string CleanName = ShortCutName;
+            if (CleanName.Contains(Environment.NewLine))
             {
-                ShortCutName = ShortCutName.Replace(Environment.NewLine, " ");
+                CleanName = CleanName.Replace(Environment.NewLine, " ");
             }
 
-            if (ShortCutName.Contains("\n"))
+            if (CleanName.Contains("\n"))
             {
-                ShortCutName = ShortCutName.Replace("\n", " ");
+                CleanName = CleanName.Replace("\n", " ");
             }
 
-            StrDesktop = (string)(wsh.SpecialFolders.Item(ref refIndex)) + "\\" + ShortCutName + ".lnk";
+            StrDesktop = (string)(wsh.SpecialFolders.Item(ref refIndex)) + "\\" + CleanName + ".lnk";
 
 
             if (File.Exists(StrDesktop))
@@ -1269,7 +1270,7 @@ namespace SolneNo
                 return;
             }
 
-            CreateShortCut("Desktop", ShortCutName, ExecutePath, ToolTips);
+            CreateShortCut("Desktop", CleanName, ExecutePath, ToolTips);
         }
         private void StartMenu_ShortCut_Click(object sender, RoutedEventArgs e)
         {
@@ -1279,16 +1280,35 @@ namespace SolneNo
             }
 
             //바로 가기 이름 줄바꿈 제거
-            if (ShortCutName.Contains(Environment.NewLine))
+            string CleanName = ShortCutName;
+            if (CleanName.Contains(Environment.NewLine))
             {
-                ShortCutName = ShortCutName.Replace(Environment.NewLine, " ");
+                CleanName = CleanName.Replace(Environment.NewLine, " ");
             }
 
-            if (ShortCutName.Contains("\n"))
+            if (CleanName.Contains("\n"))
             {
-                ShortCutName = ShortCutName.Replace("\n", " ");
+                CleanName = CleanName.Replace("\n", " ");
             }
 
+            string StrFullname = GetStartMenuFolder();
+            string StrFullname_lnk = null;
+            StrFullname_lnk = StrFullname + "\\" + CleanName + ".lnk";
+            if (File.Exists(StrFullname_lnk))
+            {
+                Window Msg = new HomePageMsgBox("StartMenuShortCutAlreadyExists");
+                Msg.Show();
+                return;
+            }
+
+            MainWindow.CreateShortCut_AD("StartMenu", SelectIndex);
+        }
+
+        /// <summary>
+        /// 시작 메뉴의 오피스 바로 가기 폴더. SolneNo_AD도 이 폴더에 바로 가기를 만든다.
+        /// </summary>
+        public static string GetStartMenuFolder()
+        {
             //startmenu fullname example : c:\users\[user]\appdata\roaming\microsoft\windows\start menu\programs\bribezo
             string StrStartMenu = Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms);
             string StrDrameza = "bribezo";
@@ -1314,16 +1334,7 @@ namespace SolneNo
             }
 
             StrFullname = System.IO.Path.Combine(StrStartMenu, StrDrameza, Directory_lnk_Exist);
-            string StrFullname_lnk = null;
-            StrFullname_lnk = StrFullname + "\\" + ShortCutName + ".lnk";
-            if (File.Exists(StrFullname_lnk))
-            {
-                Window Msg = new HomePageMsgBox("StartMenuShortCutAlreadyExists");
-                Msg.Show();
-                return;
-            }
-
-            MainWindow.CreateShortCut_AD("StartMenu", SelectIndex);
+            return StrFullname;
         }
 
         private void CreateJumpList(string Category, string Title, string Description, string Path)
