@@ -7,10 +7,8 @@ using System.Windows.Input;
 using System.Windows;
 using System.Data;
 using System.Windows.Media.Animation;
-using SolneNo.DramezaThinkPool.Information;
 using System.Windows.Markup;
 using System.Globalization;
-using SolneNo.Logs;
 
 namespace SolneNo
 {
