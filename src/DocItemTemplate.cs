@@ -145,9 +145,8 @@ namespace SolneNo
                     return "";
                 }
                 // Fallback text with the extension in upper case and without its dot, e.g. ".docx"
-                // becomes "DOCX". An empty Extension makes Substring(1) throw here, outside the
-                // try.
-                String ret = Properties.Resources.ActivityPage_UnknownExtension.Replace("%s", item.Extension.Substring(1).ToUpper());
+                // becomes "DOCX".
+                String ret = Properties.Resources.ActivityPage_UnknownExtension.Replace("%s", item.Extension.TrimStart('.').ToUpper());
                 try
                 {
                     // If the registry contains both class name and description, return description.
