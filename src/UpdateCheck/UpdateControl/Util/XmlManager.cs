@@ -51,7 +51,10 @@ namespace SolneNo.UpdateCheck.UpdateControl.Util
                     return null;
                 }
                 doc = new XmlDocument();
-                doc.Load(filePath);
+                using (FileStream stream = File.OpenRead(filePath))
+                {
+                    doc.Load(stream);
+                }
                 m_documents[filePath] = doc;
             }
             return doc;
