@@ -32,9 +32,17 @@ namespace IWshRuntimeLibrary
         {
             this.linkPath = linkPath;
             TargetPath = "";
-            if (File.Exists(linkPath))
+            try
             {
-                Read(File.ReadAllBytes(linkPath));
+                if (File.Exists(linkPath))
+                {
+                    Read(File.ReadAllBytes(linkPath));
+                }
+            }
+            catch (ArgumentException)
+            {
+                // A link cut short or not in the format leaves the target empty.
+                TargetPath = "";
             }
         }
 

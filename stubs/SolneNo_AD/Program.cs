@@ -31,11 +31,9 @@ namespace SolneNo
                     if (Request.Length == 3 && Request[2] == "OpenUpdate")
                     {
                         SharedMemory.ResetMemory();
+                        // The reply is written at once, so the launcher never reads half of it.
                         string Latest = IsLatest() ? "None" : "Update";
-                        SharedMemory.WriteMemory(Request[0]);
-                        SharedMemory.WriteMemory(Request[1]);
-                        SharedMemory.WriteMemory("OpenHome");
-                        SharedMemory.WriteMemory("Latest:" + Latest);
+                        SharedMemory.WriteMemory(string.Join(";", Request[0], Request[1], "OpenHome", "Latest:" + Latest));
                     }
                     else if (Request.Length == 2 && Request[0] == "CreateStartMenuShortCut" && Request[1].StartsWith("SelectIndex:"))
                     {
