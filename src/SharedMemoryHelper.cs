@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO.MemoryMappedFiles;
 using System.Text;
 
@@ -6,10 +7,12 @@ namespace SolneNo
 {
     /// <summary>
     /// A named shared-memory segment holding one NUL-terminated text. Entries written one by one
-    /// are joined with ';'.
+    /// are joined with ';'. A segment this process has opened stays open, kept by name, for as
+    /// long as the process runs; Dispose releases only this helper's view.
     /// </summary>
     public class SharedMemoryHelper
     {
+        private static Dictionary<string, MemoryMappedFile> OpenedMemory = new Dictionary<string, MemoryMappedFile>();
         private MemoryMappedFile SharedMemory = null;
         private MemoryMappedViewAccessor Accessor = null;
         private int Size = 0;
@@ -23,7 +26,11 @@ namespace SolneNo
 
             try
             {
-                SharedMemory = MemoryMappedFile.CreateOrOpen(name, size);
+                if (!OpenedMemory.TryGetValue(name, out SharedMemory))
+                {
+                    SharedMemory = MemoryMappedFile.CreateOrOpen(name, size);
+                    OpenedMemory[name] = SharedMemory;
+                }
                 Accessor = SharedMemory.CreateViewAccessor(0, size);
                 Size = size;
                 return true;
@@ -62,11 +69,7 @@ namespace SolneNo
                 Accessor.Dispose();
                 Accessor = null;
             }
-            if (SharedMemory != null)
-            {
-                SharedMemory.Dispose();
-                SharedMemory = null;
-            }
+            SharedMemory = null;
         }
 
         private void Write(string text)

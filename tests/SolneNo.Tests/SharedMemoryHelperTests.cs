@@ -36,5 +36,28 @@ namespace SolneNo.Tests
                 helper.Dispose();
             }
         }
+
+        // As MainWindow.CreateShortCut_AD hands a shortcut request on: it writes, starts the helper
+        // and disposes at once; the helper, opening the segment later, must still find the request.
+        [Fact]
+        public void RequestStaysAfterTheWriterIsDisposed()
+        {
+            SharedMemoryHelper launcher = new SharedMemoryHelper();
+            Assert.True(launcher.OpenSharedMemory("HSSM_Kept", 2048));
+            launcher.WriteMemory("CreateStartMenuShortCut");
+            launcher.WriteMemory("SelectIndex:101");
+            launcher.Dispose();
+
+            SharedMemoryHelper helper = new SharedMemoryHelper();
+            Assert.True(helper.OpenSharedMemory("HSSM_Kept", 2048));
+            try
+            {
+                Assert.Equal("CreateStartMenuShortCut;SelectIndex:101", helper.ReadMemory());
+            }
+            finally
+            {
+                helper.Dispose();
+            }
+        }
     }
 }
