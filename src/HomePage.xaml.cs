@@ -294,7 +294,7 @@ namespace SolneNo
 
                         // 앱의 ExecutePath 찾기
                         string AppFile = AppsPath[i];
-                        GetExecutePath(AppFile);
+                        ExecutePath = GetExecutePath(AppFile);
 
                         // 앱의 실행 파일 및 다운로드 파일 경로 체크
                         if (File.Exists(ExecutePath))
@@ -450,7 +450,7 @@ namespace SolneNo
             }
 
             //ExecutePath 정의
-            GetExecutePath(AppPath);
+            ExecutePath = GetExecutePath(AppPath);
 
             // 통합 다운로드 인덱스로 변경
             if (Constants.IntAddinAppsIndex.Contains(TIndex.ToString()))
@@ -1032,7 +1032,7 @@ namespace SolneNo
 
         private void DownloadedProcess_Exited(object sender, EventArgs e)
         {
-            GetExecutePath(AppPath);
+            ExecutePath = GetExecutePath(AppPath);
             Execute_Button_Change();
 
             for (int i = 0; i < ProcessList.Length; i++)
@@ -1104,7 +1104,7 @@ namespace SolneNo
             }));
         }
 
-        private void CreateShortCut(string ShortcutType, string ShortcutName, string ShortcutTarget, string ShortcutDesc)
+        internal static void CreateShortCut(string ShortcutType, string ShortcutName, string ShortcutTarget, string ShortcutDesc)
         {
             IWshRuntimeLibrary.WshShell wsh = new IWshRuntimeLibrary.WshShell();
             //desktop fullname example : C:\Users\[user]\Desktop\한셀.lnk
@@ -1128,6 +1128,12 @@ namespace SolneNo
                         //seems to be a bug already in VSTO that it doesn't automatically resolve overloads with a reference type argument,
                         //if one of the overloads has an enum type on the same argument position.
                         StrDesktop = (string)(wsh.SpecialFolders.Item(ref refIndex)) + "\\" + ShortcutName + ".lnk";
+                        break;
+                    }
+
+                case "StartMenu":   // SolneNo_AD
+                    {
+                        StrDesktop = GetStartMenuFolder() + "\\" + ShortcutName + ".lnk";
                         break;
                     }
 
@@ -1383,8 +1389,9 @@ namespace SolneNo
             }
         }
 
-        private void GetExecutePath(string app_path)
+        internal static string GetExecutePath(string app_path)
         {
+            string ExecutePath = null;
             switch (app_path)
             {
                 case "DramezaSpace.exe":     // netffice
@@ -1455,6 +1462,7 @@ namespace SolneNo
                         break;
                     }
             }
+            return ExecutePath;
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)

@@ -10,7 +10,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using IWshRuntimeLibrary;
 using SolneNo.UpdateCheck.UpdateControl;
 using SolneNo.UpdateCheck.UpdateControl.Util;
 
@@ -65,15 +64,11 @@ namespace SolneNo
             int Index = SelectIndex % 100;
             string Name = (Essential ? Constants.EssentialShortCutName : Constants.ToolsShortCutName)[Index];
             string AppFile = (Essential ? Constants.EssentialAppsPath : Constants.ToolsAppsPath)[Index];
+            string ToolTip = (Essential ? Constants.EssentialAppsToolTip : Constants.ToolsAppsToolTip)[Index];
 
-            string Folder = HomePage.GetStartMenuFolder();
-            Directory.CreateDirectory(Folder);
-
-            string LinkPath = Folder + "\\" + Name.Replace(Environment.NewLine, " ").Replace("\n", " ") + ".lnk";
-            IWshShortcut Shortcut = (IWshShortcut)new WshShell().CreateShortcut(LinkPath);
-            Shortcut.TargetPath = Constants.GetInstallPath(AppFile) + AppFile;
-            Shortcut.Description = (Essential ? Constants.EssentialAppsToolTip : Constants.ToolsAppsToolTip)[Index];
-            Shortcut.Save();
+            // The same target and arguments as the home page's desktop shortcut of that tile.
+            Directory.CreateDirectory(HomePage.GetStartMenuFolder());
+            HomePage.CreateShortCut("StartMenu", Name, HomePage.GetExecutePath(AppFile), ToolTip);
         }
     }
 }
