@@ -77,6 +77,19 @@ namespace SolneNo.Tests
         }
 
         [Fact]
+        public void ASelfUpdateLeftOutByTheDeltaCheckStillReplacesTheList()
+        {
+            // compb has no step to apply, so only compa would be listed.
+            File.WriteAllText(m_manifest, File.ReadAllText(m_manifest).Replace("End=\"P2\"", "End=\"P2\" SelfUpdate=\"True\""));
+            ConfigFilterDelta filter = Prepare(false);
+
+            DeltaProductItem selfUpdate = Assert.Single(filter.GetProductList().Cast<DeltaProductItem>());
+            Assert.Equal("compb", selfUpdate.GetProductName());
+            Assert.True(filter.GetSelfUpdate());
+            Assert.False(filter.GetOnlySelfUpdate());
+        }
+
+        [Fact]
         public void NewPackageListsAMainOnlyComponentAndRecordsItsDeltaAsMinusOne()
         {
             ConfigFilterDelta filter = Prepare(true);

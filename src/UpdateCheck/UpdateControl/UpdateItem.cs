@@ -97,6 +97,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
 
             if (m_product != regProductPath)
             {
+                regKey.Close();
                 return false;
             }
 

@@ -147,6 +147,11 @@ namespace SolneNo.UpdateCheck.UpdateControl.Protocol
                                 break;
                             }
                           
+                            if (regkey != null)
+                            {
+                                regkey.Close();
+                            }
+
                             // The connection is closed on every exit path: the failure return, the
                             // success path and the exception handler.
                             TCPService.Close();

@@ -106,34 +106,44 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                 }
             }
 
-            do
+            try
             {
-                if (project != embedProject) break;
-                if (embedProject == string.Empty) break;
-                // The empty-project branch cannot be reached, because the line above already
-                // breaks when the projects match and are empty.
-                if (project == string.Empty) return true;
+                do
+                {
+                    if (project != embedProject) break;
+                    if (embedProject == string.Empty) break;
+                    // The empty-project branch cannot be reached, because the line above already
+                    // breaks when the projects match and are empty.
+                    if (project == string.Empty) return true;
 
-                int iEmbedDelta = 0;
-                string delta = XmlManager.getAttribute("Main/VersionInfo", "Delta", m_xmlPath);
-                // Int32.Parse throws if the XML or registry delta is missing or not numeric; a
-                // missing registry delta counts as 0.
-                int iUpdateIndex = Int32.Parse(delta);
+                    int iEmbedDelta = 0;
+                    string delta = XmlManager.getAttribute("Main/VersionInfo", "Delta", m_xmlPath);
+                    // Int32.Parse throws if the XML or registry delta is missing or not numeric; a
+                    // missing registry delta counts as 0.
+                    int iUpdateIndex = Int32.Parse(delta);
 
+                    if (key != null)
+                    {
+                        object obj = key.GetValue(_RegistryPackage.Key.Delta.ToString());
+                        if (obj != null)
+                        {
+                            iEmbedDelta = Int32.Parse(obj.ToString());
+                        }
+                    }
+
+                    if (iEmbedDelta < iUpdateIndex) break;
+
+                    return true;
+
+                } while (false);
+            }
+            finally
+            {
                 if (key != null)
                 {
-                    object obj = key.GetValue(_RegistryPackage.Key.Delta.ToString());
-                    if (obj != null)
-                    {
-                        iEmbedDelta = Int32.Parse(obj.ToString());
-                    }
+                    key.Close();
                 }
-
-                if (iEmbedDelta < iUpdateIndex) break;
-
-                return true;
-
-            } while (false);
+            }
 
             return false;
         }

@@ -314,6 +314,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                             }
                         }
                     }
+                    regKeyInstall.Close();
                 }
             }
             
@@ -364,12 +365,14 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                     else
                     {
                         m_installed = false;
+                        regKey.Close();
                         return;
                     }
                 }
                 else
                 {
                     m_installed = false;
+                    regKey.Close();
                     return;
                 }
 
@@ -462,6 +465,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                 if (regKeyExecuteOption != null)
                 {
                     regValue = regKeyExecuteOption.GetValue(@"NorthAmerica");
+                    regKeyExecuteOption.Close();
                 }
 
                 if (regValue != null)
@@ -481,11 +485,13 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                     if (regKeyLanguage != null)
                     {
                         languageValue = regKeyLanguage.GetValue(@"LCID");
+                        regKeyLanguage.Close();
                     }
 
                     if (regKeyLanguageSetting != null)
                     {
                         languageSettingValue = regKeyLanguageSetting.GetValue(@"LCID");
+                        regKeyLanguageSetting.Close();
                     }
 
                     int locale = 0;

@@ -41,6 +41,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                 {
                     beginDelta = m_applyPossibleBeginDelta;
                 }
+                regKeyInstall.Close();
             }
 
             XmlNode xmlproduct = XmlManager.getNode("Main/Product", path);
@@ -102,7 +103,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
 
                 // If the self-update item is the only one listed, the list is kept and flagged as
                 // self-update only.
-                if (Count == 1)
+                if (Count == 1 && Contains(selfUpdateItem))
                 {
                     m_OnlySelfUpdate = true;
                     return;
