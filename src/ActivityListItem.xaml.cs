@@ -28,8 +28,8 @@ namespace SolneNo
         /// </summary>
         public bool Relevant
         {
-            // Relevant drives the item's height: a relevant row is 26 for a header or 64 for a
-            // document, and a row that is not relevant gets 0, so it takes no space in the
+            // Relevant drives the item's height: a relevant row is 26 for a header or 64 for an
+            // unfolded document, and a row that is not relevant gets 0, so it takes no space in the
             // StackPanel.
             get => _relevant; set
             {
@@ -239,7 +239,7 @@ namespace SolneNo
                 }
                 else
                 {
-                    Height = 64;
+                    Height = _folded ? 0 : 64;
                 }
             }
             else
@@ -277,7 +277,7 @@ namespace SolneNo
                 }
                 else
                 {
-                    Height = 64;
+                    Height = _relevant ? 64 : 0;
                     Title.Focusable = true;
                 }
             }

@@ -160,9 +160,13 @@ namespace SolneNo
                                 StackPanel.Children.Add(uiItem);
                                 item_last = uiItem;
                             }));
-                        // The last row of the final group never gets LastItem; a row is only
-                        // closed off when the next header arrives.
+                        // A row is closed off when the next header arrives; the last row of the
+                        // final group is closed after the loop.
                         pv = item.Date;
+                    }
+                    if (item_last != null)
+                    {
+                        Application.Current.Dispatcher.Invoke(new Action(() => item_last.LastItem = true));
                     }
                 }
             });
@@ -209,7 +213,7 @@ namespace SolneNo
                 {
                     // The offset is the summed height of every row above the target header. For
                     // example, two headers and three open rows give 2*26 + 3*64 = 244.
-                    offsetAdjust += item.Header ? 26 : item.Folded ? 0 : 64;
+                    offsetAdjust += item.Header ? 26 : item.Folded || !item.Relevant ? 0 : 64;
                 }
                 //선택된 날짜 이후에도 현재 ScrolledGuest의 Height 보다 전체 높이가 낮으면 스크롤이 튀어 오르는 버그가 있어서
                 //마지막 항목인 경우 emptyItem 생성해서 부족한 픽셀 Height을 채워준다
@@ -218,7 +222,7 @@ namespace SolneNo
                     // This is the content height from the target header to the end of the list.
                     // When it is smaller than the viewport, the scroll offset cannot reach the
                     // target.
-                    scrollOver += item.Header ? 26 : item.Folded ? 0 : (item.ScrollOver != 0) ? 0 : 64;
+                    scrollOver += item.Header ? 26 : item.Folded || !item.Relevant ? 0 : (item.ScrollOver != 0) ? 0 : 64;
                 }
             }
             // No filler is added when the target is at the top (offset 0) or when the rest of the
@@ -359,9 +363,17 @@ namespace SolneNo
             {
                 if (File.Exists(_target.Path))
                 {
-                    // Process.Start opens the path with the shell's associated program. It can
-                    // throw if there is no association.
-                    Process.Start(_target.Path);
+                    // Process.Start opens the path with the shell's associated program. Without an
+                    // association it throws, and the error is shown.
+                    try
+                    {
+                        Process.Start(_target.Path);
+                    }
+                    catch (System.ComponentModel.Win32Exception ex)
+                    {
+                        HomePageMsgBox msg = new HomePageMsgBox(ex.Message);
+                        msg.Show();
+                    }
                 }
                 else
                 {
@@ -389,7 +401,15 @@ namespace SolneNo
             {
                 if (File.Exists(_target.Path))
                 {
-                    Process.Start(_target.Path);
+                    try
+                    {
+                        Process.Start(_target.Path);
+                    }
+                    catch (System.ComponentModel.Win32Exception ex)
+                    {
+                        HomePageMsgBox msg = new HomePageMsgBox(ex.Message);
+                        msg.Show();
+                    }
                 }
                 else
                 {

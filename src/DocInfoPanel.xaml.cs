@@ -156,8 +156,7 @@ namespace SolneNo
         /// </summary>
         public void icon_Click(object sender, MouseButtonEventArgs e)
         {
-            // Launch errors are swallowed. A file that exists but cannot be opened gives no
-            // message.
+            // A file that exists but cannot be opened shows the launch error.
             if(DocItem != null && System.IO.File.Exists(DocItem.Path))
             {
                 try
@@ -165,7 +164,7 @@ namespace SolneNo
                     System.Diagnostics.Process.Start(DocItem.Path);
                 }catch(Exception e1)
                 {
-                    
+                    new HomePageMsgBox(e1.Message).Show();
                 }
                 return;
             }
