@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -21,6 +22,10 @@ namespace SolneNo
             new[] { "doc", "docx", "hwdt" }
         };
 
+        // GetHbitmap이 만든 GDI 비트맵을 지운다
+        [DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject(IntPtr hObject);
+
         public static ImageSource GetShellIcon(string path)
         {
             return GetShellIcon(path, 16);
@@ -39,7 +44,10 @@ namespace SolneNo
             {
                 if (PresetExtensions[i].Contains(extension))
                 {
-                    return Imaging.CreateBitmapSourceFromHBitmap(Constants.EssentialAppsImagePng[i].GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    IntPtr hBitmap = Constants.EssentialAppsImagePng[i].GetHbitmap();
+                    ImageSource icon = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    DeleteObject(hBitmap);
+                    return icon;
                 }
             }
             return null;

@@ -295,16 +295,17 @@ namespace SolneNo
                     }
                 }
 
+                IsHSADRun = existProcess;
                 if (!existProcess)
                 {
                     Process HSAD = new Process();
                     ProcessStartInfo ADStartInfo = new ProcessStartInfo();
 
-                    string tempPath = Environment.CurrentDirectory;
+                    string tempPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');
                     tempPath += "\\SolneNo_AD.exe";
 
                     ADStartInfo.FileName = tempPath;
-                    ADStartInfo.WorkingDirectory = Environment.CurrentDirectory;
+                    ADStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                     ADStartInfo.UseShellExecute = true;
 
                     HSAD.StartInfo = ADStartInfo;
@@ -324,30 +325,41 @@ namespace SolneNo
                     }
                     catch(System.ComponentModel.Win32Exception we)
                     {
-                        // 1223 is the Win32 code for an operation cancelled by the user, such as
-                        // declining an elevation prompt. The request written above is discarded so
-                        // that no helper acts on it later. IsHSADRun stays false, and the window
-                        // stays visible.
-                        if(we.NativeErrorCode == 1223)
+                        // The request written above is discarded so that no helper acts on
+                        // it later. 1223 is the Win32 code for an operation cancelled by the
+                        // user, such as declining an elevation prompt; any other failure is
+                        // shown. IsHSADRun stays false, and the window stays visible.
+                        SharedMemory.ResetMemory();
+                        if(we.NativeErrorCode != 1223)
                         {
-                            SharedMemory.ResetMemory();
+                            HomePageMsgBox msg = new HomePageMsgBox(we.Message);
+                            msg.Show();
                         }
                     }
                 }
 
-                // IsHSADRun is static and never reset. Once a helper has started, later hand-offs
-                // also wait and hide, even if this call reused an existing helper.
+                // IsHSADRun is true when a helper runs for this hand-off, one already running or
+                // the one started above.
                 if (IsHSADRun)
                 {
                     string tempstr;
-                    // Busy-waits on the UI thread until the helper has consumed the request and
-                    // the memory reads as empty. If the helper never reads it, this loop does not
-                    // end.
+                    // Waits on the UI thread, reading every 10 ms, until the helper has consumed
+                    // the request and the memory reads as empty. A request that no helper takes
+                    // within 10 seconds is discarded, and the window stays visible.
+                    Stopwatch waited = Stopwatch.StartNew();
                     do
                     {
                         tempstr = null;
                         tempstr = SharedMemory.ReadMemory();
-                    } while (tempstr != "");
+                        Thread.Sleep(10);
+                    } while (tempstr != "" && waited.ElapsedMilliseconds < 10000);
+
+                    if (tempstr != "")
+                    {
+                        SharedMemory.ResetMemory();
+                        UpdateMenu.Tag = "Deactivate";
+                        return;
+                    }
 
                     // The short pause comes before hiding. The timer then polls for the helper's
                     // reply and for the helper's exit.
@@ -522,14 +534,15 @@ namespace SolneNo
         /// <param name="Type"></param>
         private void ButtonImageChange(System.Drawing.Bitmap ChangeImage, string Type)
         {
-            // GetHbitmap creates a GDI bitmap for each hover change, and the handle is passed
-            // straight to WPF for conversion.
+            // GetHbitmap creates a GDI bitmap for each hover change; WPF copies it, and the
+            // handle is deleted.
             IntPtr pictureHandle = ChangeImage.GetHbitmap();
             ImageSource iSourceObj = Imaging.CreateBitmapSourceFromHBitmap(
                 pictureHandle,
                 IntPtr.Zero,
                 Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
+            IconUtil.DeleteObject(pictureHandle);
 
             switch (Type)
             {
@@ -795,11 +808,11 @@ namespace SolneNo
                     Process HSAD = new Process();
                     ProcessStartInfo ADStartInfo = new ProcessStartInfo();
 
-                    string tempPath = Environment.CurrentDirectory;
+                    string tempPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');
                     tempPath += "\\SolneNo_AD.exe";
 
                     ADStartInfo.FileName = tempPath;
-                    ADStartInfo.WorkingDirectory = Environment.CurrentDirectory;
+                    ADStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                     ADStartInfo.UseShellExecute = true;
 
                     HSAD.StartInfo = ADStartInfo;
@@ -811,9 +824,11 @@ namespace SolneNo
                     }
                     catch(System.ComponentModel.Win32Exception we)
                     {
-                        if(we.NativeErrorCode == 1223)
+                        SharedMemory.ResetMemory();
+                        if(we.NativeErrorCode != 1223)
                         {
-                            SharedMemory.ResetMemory();
+                            HomePageMsgBox msg = new HomePageMsgBox(we.Message);
+                            msg.Show();
                         }
                     }
                 }
