@@ -341,6 +341,7 @@ namespace SolneNo
                             {
                                 bp = Constants.EssentialAppsNetfficeIcon[i].GetHbitmap();
                                 bmps = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bp, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                                IconUtil.DeleteObject(bp);
                                 Cimage.Source = bmps;
                             }
 
@@ -538,6 +539,7 @@ namespace SolneNo
 
                 hBitmap = WorkspaceBitmap.GetHbitmap();
                 bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                IconUtil.DeleteObject(hBitmap);
 
                 WorkSpace_Icon.Source = bitmapSource;
             }
@@ -669,6 +671,7 @@ namespace SolneNo
 
                         if (!IsDowning)
                         {
+                            IsDowning = true;
                             ThreadPool.QueueUserWorkItem(ProcessDownloadThread);
                         }
                     }
@@ -880,10 +883,10 @@ namespace SolneNo
                     RunProcess(Constants.AppDownloadDir + TargetInfo.Product + "_Setup.exe", null, null, false);
                 }
 
-                //다운로드 목록에서 다운로드 완료된 앱 제거
+                //다운로드 목록에서 다운로드 완료된 앱 제거 (UI 스레드가 목록을 도는 중에 바뀌지 않도록 UI 스레드에서)
                 DownloadIndex = null;
                 IsDownloadAbort = false;
-                DownloadWaiting.RemoveAt(0);
+                Application.Current.Dispatcher.Invoke(new Action(() => DownloadWaiting.RemoveAt(0)));
             }
             IsDowning = false;
         }
@@ -1025,6 +1028,10 @@ namespace SolneNo
                 {
                     // handle UAC rejection here
                     ex.ToString();
+                }
+                else
+                {
+                    Application.Current.Dispatcher.Invoke(new Action(() => new HomePageMsgBox(ex.Message).Show()));
                 }
             }
 
@@ -1327,7 +1334,7 @@ namespace SolneNo
                 StrDramezaOffice = "Drameza Office 2020";
                 StrFullname = System.IO.Path.Combine(StrStartMenu, StrDrameza);
             }
-            directories = Directory.GetDirectories(StrFullname, StrDramezaOffice + "*");
+            directories = Directory.Exists(StrFullname) ? Directory.GetDirectories(StrFullname, StrDramezaOffice + "*") : new string[0];
             string Directory_lnk_Exist = null;
             foreach (string directory in directories)
             {
