@@ -113,9 +113,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
                 m_installVersion = m_installVersion + ";" + value.ToString();
             }
 
-            string regName = string.Empty;
-
-            value = regKey.GetValue("ProductName");
+            value = regKey.GetValue(REG_KEY_PRODUCTNAME);
             if (value != null)
             {
                 m_name = value.ToString();

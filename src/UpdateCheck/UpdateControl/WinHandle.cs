@@ -14,7 +14,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
             // returned.
             IntPtr processHandle = LoadDllBase.OpenProcess(1040U, 0, processId);
             // Passing a zero module handle asks for the main executable's path.
-            LoadDllBase.GetModuleFileNameEx(processHandle, IntPtr.Zero, fileName, 1024);
+            LoadDllBase.GetModuleFileNameEx(processHandle, IntPtr.Zero, fileName, fileName.Capacity);
             LoadDllBase.CloseHandle(processHandle);
             return fileName.ToString();
         }

@@ -54,10 +54,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Protocol
 
             m_subDirectory = String.Empty;
 
-            UpdateServerResult hResult = UpdateServerResult.OK;
-            m_subDirectory = String.Empty;
-
-            return hResult;
+            return UpdateServerResult.OK;
         }
 
         /// <summary>
@@ -163,11 +160,8 @@ namespace SolneNo.UpdateCheck.UpdateControl.Protocol
                 TCPService.Close();
                 return UpdateServerResult.OK;
             }
-            catch(Exception e)
+            catch(Exception)
             {
-                e.ToString();
-                String st = e.StackTrace;
-
                 TCPService.Close();
 
                 hResult = UpdateServerResult.Error_Unknown_Update_Server;

@@ -94,7 +94,6 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             RegistryConfig.OpenUpdateHKLM(ref key, "Update");
             string project = string.Empty;
             string embedProject = string.Empty;
-            string embedDelta = string.Empty;
 
             project = XmlManager.getAttribute("Main/VersionInfo", "Project", m_xmlPath);
             if (key != null)

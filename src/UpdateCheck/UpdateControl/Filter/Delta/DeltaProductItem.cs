@@ -284,8 +284,6 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
 
             if (regKeyPackage != string.Empty)
             {
-                string regKeyName = regKeyPackage + @"\" + m_productName;
-
                 RegistryKey regKeyInstall = null;
                 RegistryConfig.OpenUpdateHKLM(ref regKeyInstall, regKeyPackage + @"\" + m_productName);
                 
@@ -317,8 +315,6 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                     regKeyInstall.Close();
                 }
             }
-            
-            end = XmlManager.getAttribute("Main/Product/" + m_productName, "End", path);
 
             if (project == end)
             {
@@ -337,7 +333,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             string value = XmlManager.getAttribute("Main/Product/" + m_productName, "UserSelect", path);
             // Any value other than Disable, including a missing attribute, allows the user to
             // choose the component.
-            m_userSelect = (_IniPackage.Value.Disable.ToString() == value) ? false : true;
+            m_userSelect = _IniPackage.Value.Disable.ToString() != value;
         }
 
         /// <summary>
@@ -555,7 +551,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
         private void SetSelfUpdate(string path)
         {
             string value = XmlManager.getAttribute("Main/Product/" + m_productName, "SelfUpdate", path);
-            m_SelfUpdate = (_IniPackage.Value.True.ToString() == value) ? true : false;
+            m_SelfUpdate = _IniPackage.Value.True.ToString() == value;
         }
 
         /// <summary>
@@ -608,7 +604,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
 
         private void SetUpdateInfo(string path)
         {
-            m_updateinfo = ""; ;
+            m_updateinfo = "";
             string value = XmlManager.getAttribute("Main/Product/" + m_productName, "UpdateInfo", path);
             if (value.Length != 0)
             {
@@ -665,9 +661,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             while (begin < end)
             {
                 begin++;
-                string phase = string.Empty;
-
-                phase += string.Format("{0}{1}", _IniPackage.Key.Delta, begin);
+                string phase = string.Format("{0}{1}", _IniPackage.Key.Delta, begin);
                 if (VerifyUpdateFile(protocol, phase))
                 {
                     m_endDeltaIndex = begin + 1;
@@ -716,9 +710,8 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             foreach (XmlNode node in nodelist)
             {
                 long size = 0;
-                string regName = string.Empty;
                 string fileName = XmlManager.getAttribute(node, "Name");
-                regName = string.Format(@"{0}/{1}", GetProductName(), fileName);
+                string regName = string.Format(@"{0}/{1}", GetProductName(), fileName);
 
                 // This entry is not checked on the server and adds 0 to the size.
                 if (regName != @"TalretecUpdate/TalretecUpdate.cab")

@@ -99,8 +99,6 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             
             if(selfUpdate)
             {
-                string project2 = XmlManager.getAttribute("Main/Product/TalretecUpdate", "Project", path);
-
                 // If the self-update item is the only one listed, the list is kept and flagged as
                 // self-update only.
                 if (Count == 1 && Contains(selfUpdateItem))
@@ -189,8 +187,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             RegistryConfig.OpenUpdateHKLM(ref regKey, regKeyPackage);
             if (regKey != null)
             {
-                object regValue = null;
-                regValue = regKey.GetValue(_RegistryPackage.Key.Project.ToString());
+                object regValue = regKey.GetValue(_RegistryPackage.Key.Project.ToString());
                 if (regValue != null)
                 {
                     installedPackageProject = regValue.ToString();
@@ -199,7 +196,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
                 regKey = null;
             }
 
-            m_applyPossibleMain = (project != installedPackageProject)? true : false;
+            m_applyPossibleMain = project != installedPackageProject;
             
             string delta = XmlManager.getAttribute("Main/VersionInfo", "Delta", path);
 
