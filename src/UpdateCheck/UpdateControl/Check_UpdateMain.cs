@@ -22,7 +22,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
 
         ArrayList m_packageList;
         /// <summary>
-        /// Filled by IsLatestAll with "Product;Type;updateVersion;updateDelta" entries for products
+        /// Filled by IsLatestAll with "Product;Project;Delta;EncodingKey" entries for products
         /// that need updating.
         /// </summary>
         ArrayList m_oldproductList; //  최신버전이 아닌 Product List

@@ -10,12 +10,12 @@ namespace SolneNo.UpdateCheck.UpdateControl
         private static readonly int m_indexHold = 0;
         private static Interrupter m_this = new Interrupter();
         private bool m_abort = false;
-        ManualResetEvent[] m_interrutpEvent = new ManualResetEvent[1];  
+        ManualResetEvent[] m_interruptEvent = new ManualResetEvent[1];  
 
         private Interrupter()
         {
-            m_interrutpEvent[m_indexHold] = new ManualResetEvent(true);
-            m_interrutpEvent[m_indexHold].Set();
+            m_interruptEvent[m_indexHold] = new ManualResetEvent(true);
+            m_interruptEvent[m_indexHold].Set();
         }
 
         public static void Hold()
@@ -26,7 +26,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
             }
 
             // After abort, Hold is ignored so waiting threads cannot be blocked again.
-            m_this.m_interrutpEvent[m_indexHold].Reset();
+            m_this.m_interruptEvent[m_indexHold].Reset();
         }
 
         public static void Continue()
@@ -35,7 +35,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
             {
                 return;
             }
-            m_this.m_interrutpEvent[m_indexHold].Set();
+            m_this.m_interruptEvent[m_indexHold].Set();
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
                 return;
             }
 
-            WaitHandle.WaitAny(m_this.m_interrutpEvent);
+            WaitHandle.WaitAny(m_this.m_interruptEvent);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
             return m_this.m_abort;
         }
 
-        public static bool IsRunConditoinOK()
+        public static bool IsRunConditionOK()
         {
             if (UpdateCheckPage.CurrentUpdateStep == UpdateCheckPage.UpdateStepEnum.Abort)
             {

@@ -188,7 +188,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
             return m_productVersion;
         }
 
-        public Uri GetUpdaetInfoUri()
+        public Uri GetUpdateInfoUri()
         {
             return m_updateInfoUri;
         }
@@ -240,10 +240,10 @@ namespace SolneNo.UpdateCheck.UpdateControl
             {
                 foreach (object item in m_filter.GetProductList())
                 {
-                    IPrdocutItemBase updateServerItem = item as IPrdocutItemBase;
+                    IProductItemBase updateServerItem = item as IProductItemBase;
 
                     UpdateItem updateItem = new UpdateItem();
-                    updateItem.m_newRelease = updateServerItem.IsNewReleae();
+                    updateItem.m_newRelease = updateServerItem.IsNewRelease();
                     updateItem.m_product = updateServerItem.GetProductName();
                     updateItem.m_name = updateServerItem.GetName();
                     updateItem.m_enableSelect = updateServerItem.IsEnableUserSelect();
@@ -271,7 +271,7 @@ namespace SolneNo.UpdateCheck.UpdateControl
         /// </summary>
         public string GetPath()
         {
-            string regKeyPackage = "";
+            string path = "";
 
             RegistryKey regKey = null;
             RegistryConfig.OpenUpdateHKLM(ref regKey, m_product);
@@ -286,13 +286,13 @@ namespace SolneNo.UpdateCheck.UpdateControl
 
                 if (regValue != null)
                 {
-                    regKeyPackage = regValue.ToString();
+                    path = regValue.ToString();
                 }
 
                 regKey.Close();
             }
 
-            return regKeyPackage;
+            return path;
         }
 
         public string GetKey()
@@ -300,9 +300,9 @@ namespace SolneNo.UpdateCheck.UpdateControl
             return m_encodingKey;
         }
 
-        internal void SetUpdaetInfoUri(Uri updateInfoUr)
+        internal void SetUpdateInfoUri(Uri updateInfoUri)
         {
-            m_updateInfoUri = updateInfoUr;
+            m_updateInfoUri = updateInfoUri;
         }
 
         internal void SetErrorCode(UpdateServerResult error)

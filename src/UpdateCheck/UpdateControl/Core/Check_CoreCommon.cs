@@ -65,8 +65,8 @@ namespace SolneNo.UpdateCheck.UpdateControl.Core
         {
             UpdateServerResult res = UpdateServerResult.Not_Set;            
 
-            // Install version is "Product;Version;Delta", e.g. "P;2;5" gives Product "P",
-            // installVersion "2", installDelta "5".
+            // Install version is "Product;Project;Delta", e.g. "P;2;5" gives Product "P",
+            // installProject "2", installDelta "5".
             string[] aInstallVer = item.GetInstallVersion().Split(';');
             if (aInstallVer.Length < 3)
             {
@@ -77,19 +77,19 @@ namespace SolneNo.UpdateCheck.UpdateControl.Core
             }
 
             string Product         = item.GetInstallVersion().Split(';')[0];
-            string installVersion  = item.GetInstallVersion().Split(';')[1];
+            string installProject  = item.GetInstallVersion().Split(';')[1];
             string installDelta    = item.GetInstallVersion().Split(';')[2];            
-            string Type            = string.Empty;
-            string updateVersion   = string.Empty;
+            string updateProject   = string.Empty;
             string updateDelta     = string.Empty;
-            string encoding        = string.Empty;
+            string encodingKey     = string.Empty;
+            string cdnPath         = string.Empty;
 
             // 서버 경로를 파악한다.
-            res = protocol.GetServerProductUrl_Key_Version(protocol.GetRegServerPath(), item.GetProduct(), ref Type, ref updateVersion , ref updateDelta, ref encoding, ref delayTime);
+            res = protocol.GetServerProductUrl_Key_Version(protocol.GetRegServerPath(), item.GetProduct(), ref updateProject, ref updateDelta, ref encodingKey, ref cdnPath, ref delayTime);
             // CDN path and encoding key are stored on the item before the result is checked, so
             // they are set even when the call fails.
-            item.SetCDNPath(encoding);
-            item.SetEncodingKey(updateDelta);
+            item.SetCDNPath(cdnPath);
+            item.SetEncodingKey(encodingKey);
             switch (res)
             {
                 case UpdateServerResult.OK:
@@ -106,12 +106,12 @@ namespace SolneNo.UpdateCheck.UpdateControl.Core
             }
 
             // 현재 설치된 버전을 서버에 있는 버전과 비교한다.
-            if ((Type == string.Empty) || (updateVersion == string.Empty))
+            if ((updateProject == string.Empty) || (updateDelta == string.Empty))
             {
                 item.m_isLatest = true;
                 isLatest = true;
             }
-            else if ((installVersion == Type) && (installDelta == updateVersion))
+            else if ((installProject == updateProject) && (installDelta == updateDelta))
             {
                 item.m_isLatest = true;
                 isLatest = true;
@@ -121,7 +121,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Core
                 item.m_isLatest = false;
                 isLatest = false;
                 //   update version 을 설치해야 합니다.
-                OldProductList.Add(Product +";"+ Type +";"+ updateVersion +";"+ updateDelta);                
+                OldProductList.Add(Product +";"+ updateProject +";"+ updateDelta +";"+ encodingKey);                
             }
 
             return UpdateServerResult.OK;

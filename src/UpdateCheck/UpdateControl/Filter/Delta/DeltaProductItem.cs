@@ -12,7 +12,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
     /// One component entry from the release manifest, combined with what the registry says is
     /// installed; decides whether the component is offered and which delta steps it still needs.
     /// </summary>
-    class DeltaProductItem : IPrdocutItemBase
+    class DeltaProductItem : IProductItemBase
     {
         private string m_productName = string.Empty;
         private bool m_userSelect = false;
@@ -174,7 +174,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
             return m_installed;
         }
 
-        public virtual bool IsNewReleae()
+        public virtual bool IsNewRelease()
         {
             return m_newRelease;
         }

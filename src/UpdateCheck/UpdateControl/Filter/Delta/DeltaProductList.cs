@@ -77,7 +77,7 @@ namespace SolneNo.UpdateCheck.UpdateControl.Filter.Delta
 
                 if (!addAll)
                 {
-                    if(product.IsAlwaysUpdate() || product.IsInstalled()|| product.IsNewReleae() || product.IsAddition())
+                    if(product.IsAlwaysUpdate() || product.IsInstalled()|| product.IsNewRelease() || product.IsAddition())
                     {
                         // Only components with at least one step between begin and end are listed,
                         // unless addAll is set.

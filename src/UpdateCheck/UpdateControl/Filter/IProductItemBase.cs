@@ -2,11 +2,11 @@ using System;
 
 namespace SolneNo.UpdateCheck.UpdateControl.Filter
 {
-    interface IPrdocutItemBase
+    interface IProductItemBase
     {
         string GetProductName();
         string GetName();
-        bool IsNewReleae();
+        bool IsNewRelease();
         bool IsEnableUserSelect();
         bool IsShowItem();
         Uri GetUpdateInfoUri();
