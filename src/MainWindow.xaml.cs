@@ -17,7 +17,7 @@ namespace SolneNo
 {
     public partial class MainWindow : Window
     {
-        System.Windows.Threading.DispatcherTimer MyTimer = new System.Windows.Threading.DispatcherTimer();
+        System.Windows.Threading.DispatcherTimer HelperPollTimer = new System.Windows.Threading.DispatcherTimer();
         public static bool IsHSADRun = false;
         public static bool IsUpdateCalled = false;
 
@@ -28,7 +28,7 @@ namespace SolneNo
 
         public static TextBlock Menu_UpdateText;
         public static Image Menu_UpdateImage;
-        public static Window TempWindow;
+        public static Window MainStudioWindow;
 
         string MenuState = "Main";
         bool IsActivated = false;
@@ -43,7 +43,6 @@ namespace SolneNo
             // process. If a second one is found, this instance shuts down, even if it is the older
             // one.
             Process[] ps = Process.GetProcesses();
-            Process mine = Process.GetCurrentProcess();
 
             bool IsFirstTime_CS = true;
             foreach (var p in ps)
@@ -82,13 +81,13 @@ namespace SolneNo
 
             // TimeSpan(long) takes ticks of 100 ns, so 100 ticks is 10 µs. In practice, the
             // dispatcher fires as fast as it can.
-            MyTimer.Interval = new TimeSpan(100);
-            MyTimer.Tick += new EventHandler(MyTimer_Tick);
+            HelperPollTimer.Interval = new TimeSpan(100);
+            HelperPollTimer.Tick += new EventHandler(HelperPollTimer_Tick);
             // The window is visible during construction, so polling normally starts only after a
             // hand-off hides the window.
             if (Visibility == Visibility.Hidden)
             {
-                MyTimer.Start();
+                HelperPollTimer.Start();
             }
         }
 
@@ -101,7 +100,7 @@ namespace SolneNo
 
             Menu_UpdateText = UpdateMenu_Text;
             Menu_UpdateImage = UpdateImage;
-            TempWindow = StudioWindow;
+            MainStudioWindow = StudioWindow;
 
             // Each frame loads its page only if its menu button is visible. Hidden menus never
             // load their page.
@@ -278,12 +277,11 @@ namespace SolneNo
             if (SharedMemory.OpenSharedMemory("HSSM", 2048))
             {
                 //Update로만 들어가도록 쓰기.
-                SharedMemory.WriteMemory("Left:" + TempWindow.Left.ToString());
-                SharedMemory.WriteMemory("Top:" + TempWindow.Top.ToString());
+                SharedMemory.WriteMemory("Left:" + MainStudioWindow.Left.ToString());
+                SharedMemory.WriteMemory("Top:" + MainStudioWindow.Top.ToString());
                 SharedMemory.WriteMemory("OpenUpdate");
 
                 Process[] ps = Process.GetProcesses();
-                Process mine = Process.GetCurrentProcess();
 
                 bool existProcess = false;
                 foreach (var p in ps)
@@ -342,19 +340,18 @@ namespace SolneNo
                 // the one started above.
                 if (IsHSADRun)
                 {
-                    string tempstr;
+                    string memoryText;
                     // Waits on the UI thread, reading every 10 ms, until the helper has consumed
                     // the request and the memory reads as empty. A request that no helper takes
                     // within 10 seconds is discarded, and the window stays visible.
                     Stopwatch waited = Stopwatch.StartNew();
                     do
                     {
-                        tempstr = null;
-                        tempstr = SharedMemory.ReadMemory();
+                        memoryText = SharedMemory.ReadMemory();
                         Thread.Sleep(10);
-                    } while (tempstr != "" && waited.ElapsedMilliseconds < 10000);
+                    } while (memoryText != "" && waited.ElapsedMilliseconds < 10000);
 
-                    if (tempstr != "")
+                    if (memoryText != "")
                     {
                         SharedMemory.ResetMemory();
                         UpdateMenu.Tag = "Deactivate";
@@ -366,9 +363,9 @@ namespace SolneNo
                     Thread.Sleep(50);
                     this.Visibility = Visibility.Hidden;
 
-                    if (!MyTimer.IsEnabled)
+                    if (!HelperPollTimer.IsEnabled)
                     {
-                        MyTimer.Start();
+                        HelperPollTimer.Start();
                     }
                 }
             }
@@ -523,7 +520,7 @@ namespace SolneNo
                 Menu_UpdateText.Tag = "None";
                 Menu_UpdateImage.Visibility = Visibility.Collapsed;
             }
-            TempWindow.Focus();
+            MainStudioWindow.Focus();
         }
         #endregion
 
@@ -590,7 +587,7 @@ namespace SolneNo
             }
         }
 
-        private void MyTimer_Tick(object sender, EventArgs e)
+        private void HelperPollTimer_Tick(object sender, EventArgs e)
         {
             if (Visibility == Visibility.Hidden)
             {
@@ -676,11 +673,11 @@ namespace SolneNo
                             {
                                 if (Left != null)
                                 {
-                                    TempWindow.Left = Convert.ToDouble(Left);
+                                    MainStudioWindow.Left = Convert.ToDouble(Left);
                                 }
                                 if (Top != null)
                                 {
-                                    TempWindow.Top = Convert.ToDouble(Top);
+                                    MainStudioWindow.Top = Convert.ToDouble(Top);
                                 }
                                 if (latest != null)
                                 {
@@ -708,9 +705,9 @@ namespace SolneNo
                             // Leaving either the main or activity menu clears Topmost again.
                             this.Visibility = Visibility.Visible;
                             this.Topmost = true;
-                            if (MyTimer.IsEnabled)
+                            if (HelperPollTimer.IsEnabled)
                             {
-                                MyTimer.Stop();
+                                HelperPollTimer.Stop();
                             }
 
                             // These handlers do nothing if MenuState already names that page.
@@ -735,7 +732,6 @@ namespace SolneNo
                 // "SolneNo_AD" process is running, the app shuts down instead of staying
                 // invisible.
                 Process[] ps = Process.GetProcesses();
-                Process mine = Process.GetCurrentProcess();
 
                 bool existProcess = false;
                 foreach (var p in ps)
@@ -770,9 +766,8 @@ namespace SolneNo
                 // that closing is not blocked.
                 SharedMemory.Dispose();
             }
-            catch (Exception me)
+            catch (Exception)
             {
-                me.ToString();
             }
         }
 
@@ -791,7 +786,6 @@ namespace SolneNo
                 SharedMemory.WriteMemory("SelectIndex:" + SelectIndex);
 
                 Process[] ps = Process.GetProcesses();
-                Process mine = Process.GetCurrentProcess();
 
                 bool existProcess = false;
                 foreach (var p in ps)
@@ -842,10 +836,10 @@ namespace SolneNo
         {
             // Each handler appends to its own file in the roaming application data folder, in
             // UTF-8, so repeated failures add up in the same file.
-            string StrMyDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            StrMyDocumentsPath += @"\Studio_CurrentDomain_UnhandledException.txt";
+            string StrLogPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            StrLogPath += @"\Studio_CurrentDomain_UnhandledException.txt";
 
-            StreamWriter writer = new StreamWriter(StrMyDocumentsPath, true, System.Text.Encoding.UTF8);
+            StreamWriter writer = new StreamWriter(StrLogPath, true, System.Text.Encoding.UTF8);
 
             writer.WriteLine("[Sender]");
             // The sender is not checked for null, and neither is ExceptionObject below.
@@ -858,10 +852,10 @@ namespace SolneNo
         }
         private void Dispatcher_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            string StrMyDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            StrMyDocumentsPath += @"\Studio_Dispatcher_UnhandledException.txt";
+            string StrLogPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            StrLogPath += @"\Studio_Dispatcher_UnhandledException.txt";
 
-            StreamWriter writer = new StreamWriter(StrMyDocumentsPath, true, System.Text.Encoding.UTF8);
+            StreamWriter writer = new StreamWriter(StrLogPath, true, System.Text.Encoding.UTF8);
 
             ExceptionWrite(ref writer, e.Exception);
 
@@ -869,10 +863,10 @@ namespace SolneNo
         }
         private void Dispatcher_UnhandledExceptionFilter(object sender, DispatcherUnhandledExceptionFilterEventArgs e)
         {
-            string StrMyDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            StrMyDocumentsPath += @"\Studio_Dispatcher_UnhandledExceptionFilter.txt";
+            string StrLogPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            StrLogPath += @"\Studio_Dispatcher_UnhandledExceptionFilter.txt";
 
-            StreamWriter writer = new StreamWriter(StrMyDocumentsPath, true, System.Text.Encoding.UTF8);
+            StreamWriter writer = new StreamWriter(StrLogPath, true, System.Text.Encoding.UTF8);
 
             ExceptionWrite(ref writer, e.Exception);
 
