@@ -199,9 +199,8 @@ namespace SolneNo
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.ToString();
                     IsTFOffice = false;
                 }
 
@@ -219,16 +218,14 @@ namespace SolneNo
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.ToString();
                     IsLightSize = false;
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.ToString();
                 IsTFOffice = false;
             }
 
@@ -245,9 +242,8 @@ namespace SolneNo
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.ToString();
             }
 
             //넷피스 주소 변경 체크
@@ -265,9 +261,8 @@ namespace SolneNo
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.ToString();
             }
 
             // 경량과 통합설치를 체크하여 통합설치의 IntAddin을 다운로드 여부 체크
@@ -546,8 +541,7 @@ namespace SolneNo
 
             if (ExecutePath != null && File.Exists(ExecutePath) && ShortCutName != SolneNo.Properties.Resources.HomePage_Netffice24Title && ShortCutName != SolneNo.Properties.Resources.HomePage_TalretecTTTitle && ShortCutName != SolneNo.Properties.Resources.HomePage_MalangMalangPlatfomTitle)
             {
-                FileVersionInfo FileVersion = null;
-                FileVersion = FileVersionInfo.GetVersionInfo(ExecutePath);
+                FileVersionInfo FileVersion = FileVersionInfo.GetVersionInfo(ExecutePath);
                 WorkSpace_Version.Visibility = Visibility.Visible;
                 WorkSpace_Version.Text = SolneNo.Properties.Resources.Version + " " + FileVersion.FileVersion;
             }
@@ -649,17 +643,17 @@ namespace SolneNo
                         tAppInfo.UpdateURL = DownloadPath;
                     tAppInfo.Product = DownloadName;
                     tAppInfo.DownloadIndex = SelectIndex;
-                    bool DowningnThisFile = false;
+                    bool DowningThisFile = false;
 
                     foreach (AppInfo Element in DownloadWaiting)
                     {
                         if (Element.UpdateURL == tAppInfo.UpdateURL)
                         {
-                            DowningnThisFile = true;
+                            DowningThisFile = true;
                         }
                     }
 
-                    if (!DowningnThisFile)
+                    if (!DowningThisFile)
                     {
                         if (DownloadName == Constants.IntAddinSetup)
                         {
@@ -1027,7 +1021,6 @@ namespace SolneNo
                 if (ex.NativeErrorCode == 1223)
                 {
                     // handle UAC rejection here
-                    ex.ToString();
                 }
                 else
                 {
@@ -1115,7 +1108,7 @@ namespace SolneNo
         {
             IWshRuntimeLibrary.WshShell wsh = new IWshRuntimeLibrary.WshShell();
             //desktop fullname example : C:\Users\[user]\Desktop\한셀.lnk
-            string StrDesktop = null;
+            string StrShortcutPath = null;
 
             if (ShortcutName.Contains(Environment.NewLine))
             {
@@ -1134,13 +1127,13 @@ namespace SolneNo
                         object refIndex = "Desktop";
                         //seems to be a bug already in VSTO that it doesn't automatically resolve overloads with a reference type argument,
                         //if one of the overloads has an enum type on the same argument position.
-                        StrDesktop = (string)(wsh.SpecialFolders.Item(ref refIndex)) + "\\" + ShortcutName + ".lnk";
+                        StrShortcutPath = (string)(wsh.SpecialFolders.Item(ref refIndex)) + "\\" + ShortcutName + ".lnk";
                         break;
                     }
 
                 case "StartMenu":   // SolneNo_AD
                     {
-                        StrDesktop = GetStartMenuFolder() + "\\" + ShortcutName + ".lnk";
+                        StrShortcutPath = GetStartMenuFolder() + "\\" + ShortcutName + ".lnk";
                         break;
                     }
 
@@ -1150,7 +1143,7 @@ namespace SolneNo
                     }
             }
 
-            IWshRuntimeLibrary.IWshShortcut shortcut = (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(StrDesktop);
+            IWshRuntimeLibrary.IWshShortcut shortcut = (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(StrShortcutPath);
             shortcut.Description = ShortcutDesc;
             shortcut.TargetPath = ShortcutTarget;
             
@@ -1305,8 +1298,7 @@ namespace SolneNo
             }
 
             string StrFullname = GetStartMenuFolder();
-            string StrFullname_lnk = null;
-            StrFullname_lnk = StrFullname + "\\" + CleanName + ".lnk";
+            string StrFullname_lnk = StrFullname + "\\" + CleanName + ".lnk";
             if (File.Exists(StrFullname_lnk))
             {
                 Window Msg = new HomePageMsgBox("StartMenuShortCutAlreadyExists");
@@ -1520,9 +1512,8 @@ namespace SolneNo
                         process.Kill();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.ToString();
                 }
             }
         }
