@@ -154,16 +154,12 @@ namespace SolneNo
 
         internal bool DateEquals(DateTime x, DateTime y)
         {
-            Boolean result = false;
-
             // Only year, month and day are compared, so the time of day on SelectedDate or
             // HighlightDates is ignored.
             string str1 = x.Year.ToString() + "-" + x.Month.ToString() + "-" + x.Day.ToString();
             string str2 = y.Year.ToString() + "-" + y.Month.ToString() + "-" + y.Day.ToString();
 
-            result = str1.Equals(str2);
-
-            return result;
+            return str1.Equals(str2);
         }
 
         public void day_MouseEnter(object sender, RoutedEventArgs e)

@@ -74,9 +74,9 @@ namespace SolneNo
             InitializeComponent();
 
             //Locale에 따라 목록 컨텍스트 메뉴 헤더 변경
-            MenuItem copyPath = (MenuItem)(((ScrollView.ContextMenu.Items[0])));
-            MenuItem copyDir = (MenuItem)(((ScrollView.ContextMenu.Items[1])));
-            MenuItem openDir = (MenuItem)(((ScrollView.ContextMenu.Items[2])));
+            MenuItem copyPath = (MenuItem)ScrollView.ContextMenu.Items[0];
+            MenuItem copyDir = (MenuItem)ScrollView.ContextMenu.Items[1];
+            MenuItem openDir = (MenuItem)ScrollView.ContextMenu.Items[2];
             copyPath.Header = Properties.Resources.ActivityPage_CopyFullPath;
             copyDir.Header = Properties.Resources.ActivityPage_CopyDirectoryPath;
             openDir.Header = Properties.Resources.ActivityPage_OpenDirectory;
@@ -116,7 +116,7 @@ namespace SolneNo
                     // Every change to StackPanel goes through the UI Dispatcher with a blocking
                     // Invoke, because the build runs on a background thread.
                     Application.Current.Dispatcher.Invoke(new Action(() => StackPanel.Children.Clear()));
-                    string pv = null;
+                    string dt_prev = null;
                     string dt_cur = null;
                     ActivityListItem item_header = null;
                     ActivityListItem item_last = null;                    
@@ -128,9 +128,9 @@ namespace SolneNo
                         //문서가 실존하지 않을 경우 리스트에서 제외
                         if (File.Exists(item.Path) == false) { continue; }
                         dt_cur = item.Date;
-                        // Missing files are skipped before pv is updated. When a whole date group
-                        // is gone, it produces no header at all.
-                        if (pv == null || !pv.Equals(dt_cur))
+                        // Missing files are skipped before dt_prev is updated. When a whole date
+                        // group is gone, it produces no header at all.
+                        if (dt_prev == null || !dt_prev.Equals(dt_cur))
                         {
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
@@ -162,7 +162,7 @@ namespace SolneNo
                             }));
                         // A row is closed off when the next header arrives; the last row of the
                         // final group is closed after the loop.
-                        pv = item.Date;
+                        dt_prev = item.Date;
                     }
                     if (item_last != null)
                     {
@@ -180,7 +180,6 @@ namespace SolneNo
         public void ScrollIntoDate(string date)
         {
 
-            string _date = date;
             double offsetAdjust = 0;
 
             double scrollOver = 0;
@@ -204,7 +203,7 @@ namespace SolneNo
             {
                 // Every child, including a document row, is expected to have a non-null
                 // HeaderText. Only the header constructor and Update set it.
-                if (item.Header && item.HeaderText.Equals(_date))
+                if (item.Header && item.HeaderText.Equals(date))
                 {
                     targetItem = item;
                 }

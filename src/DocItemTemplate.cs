@@ -39,7 +39,7 @@ namespace SolneNo
                     string dir = System.IO.Path.GetDirectoryName(item.OriginalPath);
                     desc = string.Format("{0}", dir);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     desc = Properties.Resources.ActivityPage_FileNotExist_Panel;
                 }
@@ -181,7 +181,7 @@ namespace SolneNo
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return ret;
                 }
