@@ -72,9 +72,8 @@ namespace SolneNo
                         File.Move(PartialPath, SetupPath);
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.ToString();
                     Complete = false;
                 }
 

@@ -35,9 +35,8 @@ namespace SolneNo
                 Size = size;
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                e.ToString();
                 Dispose();
                 return false;
             }
