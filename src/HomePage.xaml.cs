@@ -329,15 +329,15 @@ namespace SolneNo
                         {
                             //캔버스, 경우에 따라 아이콘 업데이트(오피스 앱)
                             var Cimage = canvas.Children.OfType<Image>().FirstOrDefault();
-                            IntPtr bp;
-                            ImageSource bmps;
+                            IntPtr hBitmap;
+                            ImageSource bitmapSource;
 
                             if (Type == "Essential" && Constants.EssentialAppsNetfficeIcon[i] != null && IsNetffice)
                             {
-                                bp = Constants.EssentialAppsNetfficeIcon[i].GetHbitmap();
-                                bmps = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bp, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                                IconUtil.DeleteObject(bp);
-                                Cimage.Source = bmps;
+                                hBitmap = Constants.EssentialAppsNetfficeIcon[i].GetHbitmap();
+                                bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                                IconUtil.DeleteObject(hBitmap);
+                                Cimage.Source = bitmapSource;
                             }
 
                             // 캔버스, 앱 이름(RichTextBox)
