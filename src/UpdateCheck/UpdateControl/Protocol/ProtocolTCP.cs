@@ -154,7 +154,6 @@ namespace SolneNo.UpdateCheck.UpdateControl.Protocol
                             TCPService.Close();
                             return hResult;
                         }
-                    ;
                 }
 
                 TCPService.Close();
